@@ -647,9 +647,9 @@ namespace EWSBraveLor
                 // Deserialize writes _Sid while the lock is held, so the getters, which take the
                 // same lock, wait until it is replaced.
                 bResult = SessionInfoData.Deserialize(sSessionInfo, out _Sid);
-                if (bResult && (_Sid.SessionInfo != null) && (_Sid.SessionInfo.SessionId != null))
+                if (bResult && ((_Sid.SessionInfo == null) || (_Sid.SessionInfo.SessionId == null)))
                 {
-                    bResult = true;
+                    bResult = false;
                 }
             }
             catch (Exception e)
@@ -1102,7 +1102,7 @@ namespace EWSBraveLor
 
                 if (contacts == null)
                 {
-                    EH.SetLastError(_WsSearchAddress.GetLastError());
+                    EH.SetLastError((findOptions.CountryCode != 0) && (findOptions.CountryCode != 41) ? _WsSearchPlus.GetLastError() : _WsSearchAddress.GetLastError());
                 }
                 else
                 {

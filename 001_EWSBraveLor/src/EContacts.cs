@@ -12,7 +12,7 @@ namespace EWSBraveLor
     private bool _bPlus;
 
     /// <summary>
-    /// Returns null when the error handler does not report erOk for the ErrorInfo node, which may
+    /// Returns null when the error handler does not report eNoErrors for the ErrorInfo node, which may
     /// itself be null. Malformed XML makes LoadXml throw.
     /// </summary>
     public static EContacts ENewContacts(string xml, bool bPlus, ErrorHandler errHandler)
@@ -20,7 +20,7 @@ namespace EWSBraveLor
       EContacts result = new EContacts(bPlus);
       result.xmlDoc.LoadXml(xml);
       XmlNode nodeErrorInfo = result.xmlDoc.SelectSingleNode(result._rootNode + "/ErrorInfo");
-      if (errHandler.HandleError(nodeErrorInfo) == enErrorResult.erOk)
+      if (errHandler.HandleError(nodeErrorInfo) == errCode.eNoErrors)
       {
         return result;
       }
@@ -44,7 +44,7 @@ namespace EWSBraveLor
     }
     /// <summary>
     /// Counts EntryAdd nodes over all entries, so one entry with three EntryAdds counts as three
-    /// contacts.
+    /// contacts. A SearchPlus reply holds one contact per entry, as the indexer reads it.
     /// </summary>
     public int Count
     {     
@@ -55,6 +55,10 @@ namespace EWSBraveLor
         if (nodeEntries == null)
         {
           return result;
+        }
+        if (_bPlus)
+        {
+          return nodeEntries.SelectNodes("Entry").Count;
         }
         foreach (XmlNode nodeEntry in nodeEntries)
         {

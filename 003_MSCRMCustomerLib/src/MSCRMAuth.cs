@@ -22,7 +22,7 @@ namespace MSCRMCustomerLib
     /// proxy. It first asks the Discovery service for the organisations the user belongs to, then
     /// connects to the endpoint of the one whose unique name matches the configured name.
     /// </summary>
-    class MSCRMAuth
+    public class MSCRMAuth
     {
         internal const string EREPLICATOR_PASSWORD_PHRASE = "<password-phrase>";
 

@@ -9,7 +9,7 @@ namespace MSCRMCustomerLib
     /// IECOMContact実装クラス
     /// （Entity型でContactを表現）
     /// </summary>
-    class MSCRMEntity : EICOMContactLib.IECOMContact
+    public class MSCRMEntity : EICOMContactLib.IECOMContact
     {
         /// NLog.ロガー
         private static Logger m_Log
