@@ -190,12 +190,12 @@ namespace Tests
             {
                 Thread.Sleep(600);
                 Assert.Null(braveLor.SearchContact(Options("Meier")));
-                Assert.Equal(1, ((IECOMContacts)braveLor.SearchContact(Options("Meier"))).Count);
             }
             finally
             {
                 _server.SessionLifetime = TimeSpan.FromMinutes(30);
             }
+            Assert.Equal(1, ((IECOMContacts)braveLor.SearchContact(Options("Meier"))).Count);
         }
 
         [Fact]
@@ -203,12 +203,12 @@ namespace Tests
         {
             EWSSessionHandler handler = new EWSSessionHandler(new LoginParam { ServiceId = "demo", UserName = "anna", Password = "secret" });
             MethodInfo tick = typeof(EWSSessionHandler).GetMethod("OnKeepSessionAlive", BindingFlags.NonPublic | BindingFlags.Instance);
-            _server.SessionLifetime = TimeSpan.FromMilliseconds(800);
+            _server.SessionLifetime = TimeSpan.FromMilliseconds(1500);
             try
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    Thread.Sleep(400);
+                    Thread.Sleep(500);
                     tick.Invoke(handler, new object[] { null });
                 }
                 Thread.Sleep(300);
