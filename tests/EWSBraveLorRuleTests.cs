@@ -12,9 +12,7 @@ namespace Tests
     {
         private static XmlNode ErrorInfo(string sAttributes)
         {
-            XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.LoadXml("<ErrorInfo " + sAttributes + "/>");
-            return xmlDoc.DocumentElement;
+            return Node("<ErrorInfo " + sAttributes + "/>");
         }
 
         private static XmlNode Node(string sXml)
