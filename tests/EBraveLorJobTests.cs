@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using DirectoryService;
 using EICOMContactLib;
@@ -86,6 +87,41 @@ namespace Tests
             AssertLastError(braveLor, errCode.eAdminLoginFailed, "Login failed", "Login ist fehlgeschlagen");
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string[] SessionsOfTwoInitsAndAnExit()
+        {
+            EBraveLor braveLor = new EBraveLor();
+            FieldInfo handler = typeof(EBraveLor).GetField("_WsSessionHandler", BindingFlags.NonPublic | BindingFlags.Instance);
+            string sResult;
+            Assert.True(braveLor.Init("Demo", "anna", "secret", out sResult));
+            string sFirst = ((EWSSessionHandler)handler.GetValue(braveLor)).getSessionID();
+            Assert.True(braveLor.Init("Demo", "anna", "secret", out sResult));
+            string sSecond = ((EWSSessionHandler)handler.GetValue(braveLor)).getSessionID();
+            braveLor.Exit();
+            return new string[] { sFirst, sSecond };
+        }
+
+        [Fact]
+        public void J1_The_sessions_that_a_new_Init_and_Exit_drop_are_logged_out()
+        {
+            string[] sessions = SessionsOfTwoInitsAndAnExit();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            foreach (string sSessionId in sessions)
+            {
+                Assert.Throws<EReconnectSessionExeption>(() => new EWSSearchAddress().SearchContacts(Options("Meier"), "demo", sSessionId));
+            }
+        }
+
+        [Fact]
+        public void J1_Session_data_that_no_login_reply_filled_holds_no_session_and_no_error()
+        {
+            EWSSessionData sessionData = new EWSSessionData();
+            SessionInfoDataErrorInfo sidError;
+            Assert.False(sessionData.GetErrorInfo(out sidError));
+            Assert.Equal("", sessionData.getSessionID());
+        }
+
         [Fact]
         public void J2_Swiss_search_by_name_and_location()
         {
@@ -146,7 +182,7 @@ namespace Tests
         public void J4_Reverse_lookup_of_an_email_and_a_url_and_a_number_given_to_SearchContact()
         {
             IEBraveLor braveLor = LogIn();
-            IECOMContacts contacts = (IECOMContacts)braveLor.SearchNumber(new EFindOptions { PhoneNo = "", EMail = "hans.muster@example.ch" });
+            IECOMContacts contacts = (IECOMContacts)braveLor.SearchNumber(new EFindOptions { EMail = "hans.muster@example.ch" });
             Assert.Equal("1001_1", ((IECOMContact)contacts[0]).EntryID);
 
             contacts = (IECOMContacts)braveLor.SearchNumber(new EFindOptions { PhoneNo = "", Url = "www.muster-informatik.example" });
@@ -214,6 +250,7 @@ namespace Tests
                 Thread.Sleep(300);
                 EContacts contacts = new EWSSearchAddress().SearchContacts(Options("Meier"), handler.getServiceID(), handler.getSessionID());
                 Assert.Equal(1, contacts.Count);
+                GC.KeepAlive(handler);
             }
             finally
             {

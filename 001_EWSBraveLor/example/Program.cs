@@ -40,10 +40,6 @@ namespace EWSBraveLor.Example
             else
             {
                 bool bNumber = (findOptions.PhoneNo != null) || (findOptions.EMail != null) || (findOptions.Url != null);
-                if (bNumber && (findOptions.PhoneNo == null))
-                {
-                    findOptions.PhoneNo = "";
-                }
                 IECOMContacts contacts = (IECOMContacts)(bNumber ? braveLor.SearchNumber(findOptions) : braveLor.SearchContact(findOptions));
                 Console.WriteLine("{0} contact(s)", contacts == null ? 0 : contacts.Count);
                 for (int i = 0; (contacts != null) && (i < contacts.Count); i++)

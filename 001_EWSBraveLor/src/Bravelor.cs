@@ -565,6 +565,7 @@ namespace EWSBraveLor
 
         public EWSSessionData()
         {
+            _Sid = new SessionInfoData();
         }
 
         public void SetLoginParam(LoginParam lp)
@@ -687,19 +688,17 @@ namespace EWSBraveLor
         /// </summary>
         private const int timeoutperiod = 900000; // 15 mins
         /// <summary>
-        /// Static, so all EWSSessionHandler instances share one timer. Only the first started
-        /// handler gets a timer, its callback stays bound to that instance, and stopping any
-        /// handler disposes it for all.
+        /// Each handler has its own timer. The timer holds the handler only weakly, so a handler
+        /// that its owner dropped is finalized, which stops the timer and logs out.
         /// </summary>
-        private static Timer _keepAliveTimer;
+        private Timer _keepAliveTimer;
 
         public EWSSessionHandler(LoginParam lp)
         {
             _errHandler = new ErrorHandler();
             _sessionData = new EWSSessionData();
             _sessionData.SetLoginParam(lp);
-            // Clears the shared static field, so KeepSessionAliveStart below creates a fresh timer
-            // bound to this instance.
+            // No timer yet, so KeepSessionAliveStart below creates one bound to this instance.
             _keepAliveTimer = null;
 
             if (SessionStart())
@@ -793,7 +792,7 @@ namespace EWSBraveLor
             {
                 // dueTime equals the period, so the first keep-alive goes out 15 minutes after
                 // login, not immediately.
-                _keepAliveTimer = new Timer(OnKeepSessionAlive, null, timeoutperiod, timeoutperiod);
+                _keepAliveTimer = new Timer(OnKeepSessionAliveTick, new WeakReference(this), timeoutperiod, timeoutperiod);
                 KeepSessionAliveCompleted += new EWSBraveLor.ch.caldavan.secure360.security.KeepSessionAliveCompletedEventHandler(OnKeepSessionAliveCompleted);
             }
         }
@@ -809,6 +808,15 @@ namespace EWSBraveLor
             // and delegates to the same static method compare equal. Removing a handler that was
             // never added does nothing.
             KeepSessionAliveCompleted -= new EWSBraveLor.ch.caldavan.secure360.security.KeepSessionAliveCompletedEventHandler(OnKeepSessionAliveCompleted);
+        }
+
+        private static void OnKeepSessionAliveTick(object stateInfo)
+        {
+            EWSSessionHandler handler = (EWSSessionHandler)((WeakReference)stateInfo).Target;
+            if (handler != null)
+            {
+                handler.OnKeepSessionAlive(null);
+            }
         }
 
         private void OnKeepSessionAlive(object stateInfo)
@@ -1138,9 +1146,9 @@ namespace EWSBraveLor
                     return false;
                 }
             
-                // The trimmed number is written back into the caller's options object, and that is
-                // what the search methods later send.
-                findOptions.PhoneNo = findOptions.PhoneNo.Trim();
+                // The trimmed number, or "" when none is set, is written back into the caller's
+                // options object, and that is what the search methods later send.
+                findOptions.PhoneNo = (findOptions.PhoneNo != null) ? findOptions.PhoneNo.Trim() : "";
                 string sCountryCode;
                 // Takes exactly two digits after the prefix: "+4312345" gives "43", "0049301234"
                 // gives "49". A "+" with fewer than two following characters, or "00" with fewer
@@ -1169,6 +1177,7 @@ namespace EWSBraveLor
                     if (findOptions.CountryCode != 0 && findOptions.CountryCode != iCountryCode)
                     {
                         contacts = null;
+                        EH.SetLastError(errCode.eOperational, "Phone number does not match the country code.");
                         return false;
                     }
                 }

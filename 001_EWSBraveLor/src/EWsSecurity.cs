@@ -23,6 +23,11 @@ namespace EWSBraveLor
         /// </summary>
         private static System.Threading.Timer _keepAliveTimer;
         /// <summary>
+        /// The timer this instance started, so that stopping it leaves a later instance's timer
+        /// running.
+        /// </summary>
+        private System.Threading.Timer _startedTimer;
+        /// <summary>
         /// 120000 ms, which is two minutes between keep-alive calls.
         /// </summary>
         private static int timeoutperiod = 120000;
@@ -30,6 +35,9 @@ namespace EWSBraveLor
         public EWsSecurity(LoginParam lp)
         {
             _LoginParam = lp;
+            _Sid = new SessionInfoData();
+            // An earlier instance's timer is stopped, as the shared timer now belongs to this one.
+            if (_keepAliveTimer != null) _keepAliveTimer.Dispose();
             _keepAliveTimer = null;
             _errHandler = new ErrorHandler();
 
@@ -138,6 +146,7 @@ namespace EWSBraveLor
             }
             catch (Exception ex)
             {
+                _mxSid.ReleaseMutex();
                 m_Log.Error("SessionStop failed: ", ex);
             }
         }
@@ -146,8 +155,10 @@ namespace EWSBraveLor
         {
             if (_keepAliveTimer == null)
             {
-                // The first tick comes only after one full period, not at once.
-                _keepAliveTimer = new Timer(OnKeepSessionAlive, null, timeoutperiod, timeoutperiod);
+                // The first tick comes only after one full period, not at once. The timer holds
+                // this instance only weakly, so an instance that its owner dropped is finalized.
+                _keepAliveTimer = new Timer(OnKeepSessionAliveTick, new WeakReference(this), timeoutperiod, timeoutperiod);
+                _startedTimer = _keepAliveTimer;
 
                 // subscribe to the event
                 KeepSessionAliveCompleted += OnKeepSessionAliveCompleted;
@@ -156,7 +167,7 @@ namespace EWSBraveLor
 
         private void KeepSessionAliveStop()
         {
-            if (_keepAliveTimer != null)
+            if (_keepAliveTimer != null && _keepAliveTimer == _startedTimer)
             {
                 _keepAliveTimer.Dispose();
                 _keepAliveTimer = null;
@@ -164,6 +175,15 @@ namespace EWSBraveLor
 
             // and unsubscribe from the event
             KeepSessionAliveCompleted -= OnKeepSessionAliveCompleted;
+        }
+
+        private static void OnKeepSessionAliveTick(Object stateInfo)
+        {
+            EWsSecurity sec = (EWsSecurity)((WeakReference)stateInfo).Target;
+            if (sec != null)
+            {
+                sec.OnKeepSessionAlive(null);
+            }
         }
 
         private void OnKeepSessionAlive(Object stateInfo)

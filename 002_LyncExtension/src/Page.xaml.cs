@@ -67,13 +67,14 @@ namespace LyncExtension
                     // With no hosting conversation, conv is null and the next line throws. The
                     // catch then shows the label and returns without navigating.
                     conv = LyncClient.GetHostingConversation() as Conversation;
-                    participant = (Contact)conv.Properties[ConversationProperty.IsLocationUsed];
+                    participant = (Contact)conv.Properties[ConversationProperty.Inviter];
                     sipUri = participant.Uri;
                 }
                 catch (Exception errData)
                 {
                     string result = "Error in get participant from Lync " + errData.Message;
                     hasErrors = true;
+                    lblInfo.Content = result;
                     lblInfo.Visibility = Visibility.Visible;
                     return;
                 }
@@ -131,7 +132,8 @@ namespace LyncExtension
                 string addInfo = _appData + "&s=0&lang=" + lang + "&view=3" + GetInfoForUrl(conv);
 
                 uri += addInfo;
-                // The label holds the built URI but stays hidden unless an error path shows it.
+                // The label holds the built URI but stays hidden; an error path shows it with the
+                // error text instead.
                 lblInfo.Content = uri;
                 if (!hasErrors)
                   HtmlPage.Window.Navigate(new Uri(uri), "_self");
@@ -140,6 +142,7 @@ namespace LyncExtension
             {
                 string result = "Error make URI [" + uri + "]" + exData.Message;
                 hasErrors = true;
+                lblInfo.Content = result;
                 lblInfo.Visibility = Visibility.Visible;
             }
         }

@@ -196,15 +196,14 @@ namespace MSCRMCustomerLib
                 // Get the credentials for organization service.
                 AuthenticationCredentials organizationCredentials = GetCredentials(orgAdminService, endpointType);
 
-                // Get the organization service proxy.
-                using (OrganizationServiceProxy organizationProxy = GetProxy<IOrganizationService, OrganizationServiceProxy>
-                    (orgAdminService, organizationCredentials))
-                {
-                    // Enable early-bound type support.
-                    organizationProxy.EnableProxyTypes();
+                // Get the organization service proxy. The caller owns it, so it is not disposed here.
+                OrganizationServiceProxy organizationProxy = GetProxy<IOrganizationService, OrganizationServiceProxy>
+                    (orgAdminService, organizationCredentials);
 
-                    return organizationProxy;
-                }
+                // Enable early-bound type support.
+                organizationProxy.EnableProxyTypes();
+
+                return organizationProxy;
             }
 
             // Reached when the discovery proxy was null or the discovered endpoint address was
@@ -469,7 +468,7 @@ namespace MSCRMCustomerLib
                     {
                         innerState.AppendFormat("Timestamp: {0}\n", ofex.Detail.Timestamp.ToString());
                         innerState.AppendFormat("Code: {0}\n", ofex.Detail.ErrorCode.ToString());
-                        innerState.AppendFormat("Message: {0}\n", ofex.Detail.ErrorCode.ToString());
+                        innerState.AppendFormat("Message: {0}\n", ofex.Detail.Message);
                         innerState.AppendFormat("Trace: {0}\n", ofex.Detail.TraceText);
                         innerState.Append(ofex.Detail.InnerFault != null ? "Has Inner Fault" : "No Inner Fault");
                     }
@@ -482,7 +481,7 @@ namespace MSCRMCustomerLib
                         {
                             innerState.AppendFormat("Timestamp: {0}\n", difex.Detail.Timestamp.ToString());
                             innerState.AppendFormat("Code: {0}\n", difex.Detail.ErrorCode.ToString());
-                            innerState.AppendFormat("Message: {0}\n", difex.Detail.ErrorCode.ToString());
+                            innerState.AppendFormat("Message: {0}\n", difex.Detail.Message);
                             innerState.Append(difex.Detail.InnerFault != null ? "Has Inner Fault" : "No Inner Fault");
                         }
                     }
