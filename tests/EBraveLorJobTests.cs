@@ -71,7 +71,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_Init_logs_in_and_a_wrong_password_gives_the_services_text()
+        public void Init_logs_in_and_a_wrong_password_gives_the_services_text()
         {
             IEBraveLor braveLor = new EBraveLor();
             string sResult;
@@ -102,7 +102,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_The_sessions_that_a_new_Init_and_Exit_drop_are_logged_out()
+        public void The_sessions_that_a_new_Init_and_Exit_drop_are_logged_out()
         {
             string[] sessions = SessionsOfTwoInitsAndAnExit();
             GC.Collect();
@@ -114,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_Session_data_that_no_login_reply_filled_holds_no_session_and_no_error()
+        public void Session_data_that_no_login_reply_filled_holds_no_session_and_no_error()
         {
             EWSSessionData sessionData = new EWSSessionData();
             SessionInfoDataErrorInfo sidError;
@@ -123,7 +123,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_Swiss_search_by_name_and_location()
+        public void Swiss_search_by_name_and_location()
         {
             IECOMContacts contacts = (IECOMContacts)LogIn().SearchContact(Options("muster", "Zür", 41));
 
@@ -146,7 +146,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_Germany_and_Austria_are_searched_through_SearchPlus()
+        public void Germany_and_Austria_are_searched_through_SearchPlus()
         {
             IEBraveLor braveLor = LogIn();
             IECOMContacts contacts = (IECOMContacts)braveLor.SearchContact(Options("Schmidt", null, 49));
@@ -170,7 +170,7 @@ namespace Tests
         [InlineData("0041313112233", "1003_1")]
         [InlineData("031 311 22 33", "1003_1")]
         [InlineData("+4930 1234567", "0")]
-        public void J4_Reverse_lookup_of_a_number_in_each_written_form(string sNumber, string sEntryId)
+        public void Reverse_lookup_of_a_number_in_each_written_form(string sNumber, string sEntryId)
         {
             IECOMContacts contacts = (IECOMContacts)LogIn().SearchNumber(new EFindOptions { PhoneNo = sNumber });
 
@@ -179,7 +179,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_Reverse_lookup_of_an_email_and_a_url_and_a_number_given_to_SearchContact()
+        public void Reverse_lookup_of_an_email_and_a_url_and_a_number_given_to_SearchContact()
         {
             IEBraveLor braveLor = LogIn();
             IECOMContacts contacts = (IECOMContacts)braveLor.SearchNumber(new EFindOptions { EMail = "hans.muster@example.ch" });
@@ -194,7 +194,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_Last_error_after_a_failed_search()
+        public void Last_error_after_a_failed_search()
         {
             IEBraveLor braveLor = new EBraveLor();
             Assert.Null(braveLor.SearchContact(Options("Muster")));
@@ -218,7 +218,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_A_search_on_an_ended_session_logs_in_again_and_the_next_search_finds()
+        public void A_search_on_an_ended_session_logs_in_again_and_the_next_search_finds()
         {
             IEBraveLor braveLor = LogIn();
             _server.SessionLifetime = TimeSpan.FromMilliseconds(300);
@@ -235,7 +235,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_The_keep_alive_tick_keeps_the_session()
+        public void The_keep_alive_tick_keeps_the_session()
         {
             EWSSessionHandler handler = new EWSSessionHandler(new LoginParam { ServiceId = "demo", UserName = "anna", Password = "secret" });
             MethodInfo tick = typeof(EWSSessionHandler).GetMethod("OnKeepSessionAlive", BindingFlags.NonPublic | BindingFlags.Instance);

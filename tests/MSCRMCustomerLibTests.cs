@@ -58,7 +58,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_Settings_are_read_with_a_dollar_password_decrypted()
+        public void Settings_are_read_with_a_dollar_password_decrypted()
         {
             MSCRMAuth auth = new MSCRMAuth(string.Format(Settings, "http://127.0.0.1:5555/Discovery.svc", Encrypt("g€heim", "<password-phrase>")));
             Assert.Equal("http://127.0.0.1:5555/Discovery.svc", Setting(auth, "_discoveryServiceAddress"));
@@ -75,7 +75,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_FindOrganization_matches_the_unique_name_ignoring_case()
+        public void FindOrganization_matches_the_unique_name_ignoring_case()
         {
             MSCRMAuth auth = new MSCRMAuth();
             OrganizationDetail[] details = { Organization("fabrikam", "8.2"), Organization("Contoso", "9.0"), Organization("CONTOSO", "9.1") };
@@ -86,7 +86,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_DiscoverOrganizations_asks_the_discovery_service_for_the_current_release()
+        public void DiscoverOrganizations_asks_the_discovery_service_for_the_current_release()
         {
             DiscoveryService service = new DiscoveryService();
             OrganizationDetailCollection details = new MSCRMAuth().DiscoverOrganizations(service);
@@ -98,7 +98,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_Run_reports_an_unreachable_discovery_service_as_one_exception()
+        public void Run_reports_an_unreachable_discovery_service_as_one_exception()
         {
             MSCRMAuth auth = new MSCRMAuth(string.Format(Settings, "http://127.0.0.1:1/XRMServices/2011/Discovery.svc", "secret"));
             Exception ex = Assert.Throws<Exception>(() => auth.Run());
@@ -127,7 +127,7 @@ namespace Tests
 
         [Theory]
         [MemberData(nameof(Values))]
-        public void J9_GetFieldValue_gives_the_text_of_each_attribute_type(object value, string sExpected)
+        public void GetFieldValue_gives_the_text_of_each_attribute_type(object value, string sExpected)
         {
             Entity entity = new Entity("contact");
             entity["field"] = value;
@@ -135,7 +135,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_A_contact_has_its_record_id_and_photo()
+        public void A_contact_has_its_record_id_and_photo()
         {
             Entity entity = new Entity("contact", new Guid("6f1c1d2e-0000-4000-8000-000000000003"));
             byte[] photo = { 0xFF, 0xD8, 0xFF };
