@@ -35,10 +35,10 @@ namespace EWSBraveLor
       _sEntryId = string.Empty;
       _TypeCode = addressPart.apPrivate;
     }
-    public EContact(XmlNode node0, XmlNode nodeX, string sEntryIdBase, bool bTypeCodeBusiness)
+    public EContact(XmlNode nodeEntryBase, XmlNode nodeEntryAdd, string sEntryIdBase, bool bTypeCodeBusiness)
     {
-      _xmlNodeEntryBase = node0;
-      _xmlNodeEntryAdd = nodeX;
+      _xmlNodeEntryBase = nodeEntryBase;
+      _xmlNodeEntryAdd = nodeEntryAdd;
       _sEntryId = sEntryIdBase; //sEntryId+SortNo
       if (bTypeCodeBusiness)
       {

@@ -25,14 +25,14 @@ namespace EWSBraveLor
     /// A null node leaves both fields unset, so EntryID and CustomerID then return null while the
     /// other getters return empty strings.
     /// </summary>
-    public EContactNdis(XmlNode node0, string sEntryIdBase)
+    public EContactNdis(XmlNode nodeEntry, string sEntryIdBase)
     {
-      if (node0 == null)
+      if (nodeEntry == null)
       {
         return;
       }
 
-      _xmlNodeEntryBase = node0;
+      _xmlNodeEntryBase = nodeEntry;
       _sEntryId = sEntryIdBase;
     }
 
