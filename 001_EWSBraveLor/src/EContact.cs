@@ -177,8 +177,7 @@ namespace EWSBraveLor
         {
           if (iAnz == iIndex)
           {
-            string s = "";
-            s += GetServiceAttribute(nodeService, "Value");
+            string s = GetServiceAttribute(nodeService, "Value");
             if (sServiceType == "TEL" || sServiceType == "FAX" || sServiceType == "NATEL")
             {
               return GetNumberFormatted(s);

@@ -24,7 +24,6 @@ namespace EWSBraveLor
       {
         return result;
       }
-      result = null;
       return null;
     }
 
@@ -121,13 +120,13 @@ namespace EWSBraveLor
           iAnz += xmlAddrList.Count;
           if (iIndex >= iVon && iIndex < iAnz)
           {
-            XmlAttribute atr = nodeEntry.Attributes["TypeCode"];
-            string TypeCode = (atr != null) ? atr.Value : "";
-            XmlAttribute atr2 = nodeEntry.Attributes["EntryId"];
-            string EntryId = (atr2 != null) ? atr2.Value : "";
+            XmlAttribute atrTypeCode = nodeEntry.Attributes["TypeCode"];
+            string sTypeCode = (atrTypeCode != null) ? atrTypeCode.Value : "";
+            XmlAttribute atrEntryId = nodeEntry.Attributes["EntryId"];
+            string sEntryId = (atrEntryId != null) ? atrEntryId.Value : "";
             // The entry's first EntryAdd is passed as the base node for name fallback; TypeCode
             // "BUS" selects the business side, anything else the private side.
-            return new EContact(xmlAddrList[0], xmlAddrList[iIndex - iVon], EntryId, (TypeCode == "BUS"));
+            return new EContact(xmlAddrList[0], xmlAddrList[iIndex - iVon], sEntryId, (sTypeCode == "BUS"));
           }
           else
           {
