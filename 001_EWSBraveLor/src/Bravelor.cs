@@ -297,9 +297,8 @@ namespace EWSBraveLor
             }
             catch (Exception e)
             {
-                string sMessage = "Failed to parse response from host: ";
                 cLastError.sLastError = e.Message;
-                m_Log.Error(sMessage, e);
+                m_Log.Error("Failed to parse response from host: ", e);
             }
 
             return cLastError.eLastErrorCode;
@@ -719,7 +718,7 @@ namespace EWSBraveLor
 
         public CLastError GetLastError()
         {
-            SessionInfoDataErrorInfo sidError = new SessionInfoDataErrorInfo();
+            SessionInfoDataErrorInfo sidError;
             // When the session carries no ErrorInfo with a description, eUnknown with a fixed text
             // is recorded instead.
             if (_sessionData.GetErrorInfo(out sidError))
