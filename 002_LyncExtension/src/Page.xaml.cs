@@ -53,8 +53,6 @@ namespace LyncExtension
         void Page_Loaded(object sender, RoutedEventArgs e)
         {
             bool hasErrors = false;
-            string AdUser = string.Empty;
-            string url = string.Empty;
             string sipUri = string.Empty;
             string uri = string.Empty;
             try
@@ -95,11 +93,11 @@ namespace LyncExtension
                         // "sip:4930123_x@nomail" gives "searchNumber=+4930123", while "sip:a@b"
                         // gives "orf=a@b|28|31".
                         string[] arrSipName = sipUri.Split('@');
-                        var isMip = true;
-                        string sss = arrSipName[arrSipName.Length - 1].ToLower();
-                        if (sss == "nomail")
-                            isMip = false;
-                        if (isMip)
+                        var hasMailDomain = true;
+                        string sipDomain = arrSipName[arrSipName.Length - 1].ToLower();
+                        if (sipDomain == "nomail")
+                            hasMailDomain = false;
+                        if (hasMailDomain)
                         {
                             sipUri = sipUri.Replace("sip:", "");
                             uri += "orf=" + sipUri + "|28|31";
